@@ -57,7 +57,7 @@ namespace VALLANIX.PLSinWindowsMedia.Tests
 				"<TITLE>Second Song</TITLE>",
 				"<REF HREF=\"song2.mp3\" />",
 				"</ENTRY>",
-				"</ASX>" }, File.ReadAllText(Asx).Replace("\r", "").TrimEnd('\n').Split('\n'));
+				"</ASX>" }, File.ReadAllLines(Asx));
 		}
 
 		[Theory]
