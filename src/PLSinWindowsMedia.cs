@@ -87,8 +87,8 @@ namespace VALLANIX.PLSinWindowsMedia
 						}
 						sr.Close();
 					}
-					// Closes the last ENTRY left open by CheckForNewEntry.
-					sw.WriteLine("</ENTRY>");
+					// Closes the last ENTRY left open by CheckForNewEntry, if one was opened.
+					if (!firstHit) sw.WriteLine("</ENTRY>");
 					sw.WriteLine("</ASX>");
 					sw.Close();
 				}

@@ -60,6 +60,17 @@ namespace VALLANIX.PLSinWindowsMedia.Tests
 				"</ASX>" }, File.ReadAllLines(Asx));
 		}
 
+		[Fact]
+		public void PlaylistWithoutEntriesWritesNoEntryTag()
+		{
+			string pls = Path.GetTempFileName();
+			File.WriteAllText(pls, "[playlist]\nNumberOfEntries=0\n");
+			var (code, _) = Run("\""+pls+"\"");
+			File.Delete(pls);
+			Assert.Equal(0, code);
+			Assert.DoesNotContain("</ENTRY>", File.ReadAllLines(Asx));
+		}
+
 		[Theory]
 		[InlineData("File=a.mp3")]
 		[InlineData("File1")]
