@@ -29,6 +29,15 @@ namespace VALLANIX.PLSinWindowsMedia.Tests
 			}
 		}
 
+		private static (int code, string[] lines) RunPlaylist(string text)
+		{
+			string pls = Path.GetTempFileName();
+			File.WriteAllText(pls, text);
+			var result = Run("\""+pls+"\"");
+			File.Delete(pls);
+			return result;
+		}
+
 		[Fact]
 		public void NoArgumentPrintsUsageAndWritesNoAsx()
 		{
@@ -63,10 +72,7 @@ namespace VALLANIX.PLSinWindowsMedia.Tests
 		[Fact]
 		public void PlaylistWithoutEntriesWritesNoEntryTag()
 		{
-			string pls = Path.GetTempFileName();
-			File.WriteAllText(pls, "[playlist]\nNumberOfEntries=0\n");
-			var (code, _) = Run("\""+pls+"\"");
-			File.Delete(pls);
+			var (code, _) = RunPlaylist("[playlist]\nNumberOfEntries=0\n");
 			Assert.Equal(0, code);
 			Assert.DoesNotContain("</ENTRY>", File.ReadAllLines(Asx));
 		}
@@ -76,10 +82,7 @@ namespace VALLANIX.PLSinWindowsMedia.Tests
 		[InlineData("File1")]
 		public void BrokenPlaylistFailsWithoutPlayer(string line)
 		{
-			string pls = Path.GetTempFileName();
-			File.WriteAllText(pls, "[playlist]\n"+line+"\n");
-			var (code, lines) = Run("\""+pls+"\"");
-			File.Delete(pls);
+			var (code, lines) = RunPlaylist("[playlist]\n"+line+"\n");
 			Assert.NotEqual(0, code);
 			Assert.DoesNotContain(Asx, lines);
 		}
