@@ -27,9 +27,9 @@ namespace VALLANIX.PLSinWindowsMedia
 			{
 				int fno = int.Parse(CleanAllExceptNumbers(txt[0]));
 								
-				if (FileCount!=fno)
+				if (EntryNumber!=fno)
 				{
-					FileCount=fno;
+					EntryNumber=fno;
 					// The first ENTRY has nothing open to close; every later one closes its
 					// predecessor.
 					if (!firstHit) ret += "</ENTRY>\r\n";
@@ -41,7 +41,7 @@ namespace VALLANIX.PLSinWindowsMedia
 			return ret;
 		}
 
-		static int FileCount;
+		static int EntryNumber;
 		
 		[STAThread]
 		static void Main(string[] args)
@@ -54,7 +54,7 @@ namespace VALLANIX.PLSinWindowsMedia
 
 				Console.WriteLine("ASX FILE: "+fout);
 
-				FileCount=0;
+				EntryNumber=0;
 
 				using (StreamWriter sw = new StreamWriter(fout))
 				{
